@@ -348,12 +348,11 @@ public class Lancher : MonoBehaviourPunCallbacks
     {
 
         Debug.Log("selected level: " + selectedLevel.ToString());
-        // Index 0 is the "Random" entry. A non-zero value is the dropdown index and is passed to
-        // LoadLevel as a build index as it stands.
+        // Index 0 is the "Random" entry. Option i > 0 stands for allmaps[i - 1].
         if (selectedLevel > 0)
         {
             changeMapsBetweenRounds = false;
-            PhotonNetwork.LoadLevel(selectedLevel);
+            PhotonNetwork.LoadLevel(allmaps[selectedLevel - 1]);
         }
         else
         {
