@@ -36,6 +36,133 @@ public class SceneTests
     static void Do(params string[] commands) => Array.ForEach(commands, c => Run(c));
     static string Text(string name) => Shows(Find(name));
     static bool Shown(string name) => Find(name).activeInHierarchy;
+    static string Labels() => string.Join(" ", Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.name == "PlayerLabel").Select(t => Shows(t.gameObject)));
+
+    static void InLobby(params string[] commands)
+    {
+        Step(3);
+        Do("type NameInput me", "click Lobby SetNickname");
+        Do(commands);
+        Step();
+    }
+
+    [Fact]
+    public void StartConnectsJoinsTheLobbyAndPromptsWithTheSavedName()
+    {
+        PlayerPrefs.SetString("PlayerName", "ann");
+        Step(1);
+        Assert.Equal("CONNECTING TO NETWORK...", Text("LoadingText"));
+        Step(1);
+        Assert.Equal("joining lobby", Text("LoadingText"));
+        Step(1);
+        Assert.True(Shown("NamePrompt"));
+        Assert.Equal("ann", Text("NameInput"));
+    }
+
+    [Fact]
+    public void NicknameIsSetAndSavedButAnEmptyOneDoesNothing()
+    {
+        Step(3);
+        Do("click Lobby SetNickname");
+        Assert.True(Shown("NamePrompt"));
+        Do("type NameInput bob", "click Lobby SetNickname");
+        Assert.True(Shown("Menu") && PhotonNetwork.NickName == "bob" && PlayerPrefs.GetString("PlayerName") == "bob");
+    }
+
+    [Fact]
+    public void SkinPreviewWrapsBothWaysAndIsOfferedOnce()
+    {
+        InLobby("click Lobby SelectSkinCallAfterNickname", "click Lobby DecreaseSkinIndex");
+        Assert.True(Shown("SkinMenu") && Find("SkinDisplay").transform.position.Equals(Find("PlayerModel").transform.position));
+        Assert.Equal("Blue", Text("PlayerMesh"));
+        Do("click Lobby IncreaseSkinIndex");
+        Assert.Equal("Red", Text("PlayerMesh"));
+        Do("click Lobby selectSkin", "click Lobby SelectSkinCallAfterNickname");
+        Assert.True(Shown("Menu") && !Shown("SkinMenu"));
+    }
+
+    [Fact]
+    public void CreateRoomShowsTheRoomToItsMasterButAnEmptyNameDoesNothing()
+    {
+        InLobby("click Lobby OpenRoomCreate", "click Lobby createRoom");
+        Assert.True(Shown("CreateRoom"));
+        Do("type RoomNameInput arena", "click Lobby createRoom");
+        Assert.Equal("creating room", Text("LoadingText"));
+        Step();
+        Assert.True(Text("RoomName") == "arena" && Labels() == "me" && Shown("StartButton"));
+        Assert.Equal("[Random] | 2 | 5 | 7", Text("MapDropdown"));
+    }
+
+    [Fact]
+    public void QuickjoinOnATakenNameShowsTheErrorUntilClosed()
+    {
+        InLobby("other ann create test", "click Lobby Quickjoin");
+        Assert.StartsWith("FAILED TO CREATE ROOM: ", Text("ErrorText"));
+        Do("click Lobby closeErrorScreen");
+        Assert.True(Shown("Menu"));
+        Do("other ann leave", "click Lobby Quickjoin");
+        Step();
+        Assert.True(Text("RoomName") == "test" && PhotonNetwork.CurrentRoom.MaxPlayers == 0);
+    }
+
+    [Fact]
+    public void RoomScreenFollowsPlayersAndTheMasterRole()
+    {
+        InLobby("other ann create r", "click Lobby OpenRoomBrowser");
+        Do("click r OpenRoom");
+        Step();
+        Do("other bob join r");
+        Step();
+        Assert.True(Labels() == "ann me bob" && !Shown("StartButton"));
+        Do("other ann leave");
+        Step();
+        Assert.True(Labels() == "me bob" && Shown("StartButton") && Shown("MapDropdown"));
+    }
+
+    [Fact]
+    public void RoomBrowserListsOnlyJoinableRoomsAndJoinsOne()
+    {
+        InLobby("other ann create open", "other bob create full 1", "other cid create gone 5", "other cid leave", "click Lobby OpenRoomBrowser", "click Lobby CloseRoomBrowser");
+        Assert.True(Shown("Menu"));
+        Do("click Lobby OpenRoomBrowser");
+        Assert.Equal("open", Shows(Object.FindObjectsOfType<RoomButton>().Single().gameObject));
+        Do("click open OpenRoom");
+        Assert.Equal("JoiningRoom", Text("LoadingText"));
+        Step();
+        Assert.True(Text("RoomName") == "open" && !Shown("StartButton"));
+    }
+
+    [Fact]
+    public void LeaveRoomReturnsToTheMenu()
+    {
+        InLobby("click Lobby Quickjoin");
+        Do("click Lobby LeaveRoom");
+        Assert.Equal("leaving room", Text("LoadingText"));
+        Step();
+        Assert.True(Shown("Menu") && PhotonNetwork.CurrentRoom == null);
+    }
+
+    [Fact]
+    public void StartGameLoadsTheChosenMapOrOnlyAllmapsForRandom()
+    {
+        InLobby("click Lobby Quickjoin");
+        Do("pick MapDropdown 2", "click Lobby StartGame");
+        Assert.Equal(5, SceneManager.GetActiveScene().buildIndex);
+        for (int i = 0; i < 20; i++)
+        {
+            Do("pick MapDropdown 0", "click Lobby StartGame");
+            Assert.Contains(SceneManager.GetActiveScene().buildIndex, new[] { 2, 5, 7 });
+        }
+    }
+
+    [Fact]
+    public void QuitGameQuitsTheApplication()
+    {
+        bool quit = false;
+        Application.quitting += () => quit = true;
+        Do("click Lobby QuitGame");
+        Assert.True(quit);
+    }
 
     [Fact]
     public void DropdownSampleShowsBothValuesOrAsksForASelection()
