@@ -25,14 +25,7 @@ public static class ExampleScene
             Engine.Frame(1f / 60f);
             while (Time.time >= resume && line.IsCompleted)
             {
-                try
-                {
-                    resume = Time.time + Run(line.Result ?? "quit");
-                }
-                catch (Exception e)
-                {
-                    Console.WriteLine("error: " + (e.InnerException ?? e).Message);
-                }
+                resume = Time.time + Run(line.Result ?? "quit");
                 line = Task.Run(Console.ReadLine);
             }
         }
@@ -51,7 +44,7 @@ public static class ExampleScene
             "roomBrowserScreen", browser, "roombutton", Add<RoomButton>(button, "buttonText", Add<TextMeshProUGUI>(button)),
             "playerNameLabel", Add<TextMeshProUGUI>(Make("PlayerLabel", room, false)), "nameinpScreen", prompt,
             "nameInp", Add<TMP_InputField>(Make("NameInput", prompt)), "allmaps", new[] { 2, 5, 7 }, "startbtn", Make("StartButton", room),
-            "testBtn", Make("TestButton", room), "SelectMapDropdown", Add<TMP_Dropdown>(Make("MapDropdown", room)),
+            "SelectMapDropdown", Add<TMP_Dropdown>(Make("MapDropdown", room)),
             "PlayerMesh", Add<SkinnedMeshRenderer>(Make("PlayerMesh", Make("PlayerModel", lobby)), "material", skins[0]), "allskins", skins,
             "skinselectMenu", Make("SkinMenu"), "playerSkinDisplayTrans", display, "ConnectUsingSettings", true).ChangeMap;
 
