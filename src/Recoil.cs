@@ -33,7 +33,7 @@ public class Recoil : MonoBehaviour
     private void Update()
     {
         targetRotation = Vector3.Lerp(targetRotation, Vector3.zero, returnSpeed * Time.deltaTime);
-        currentRotation = Vector3.Slerp(currentRotation, targetRotation, snappiness * Time.fixedDeltaTime);
+        currentRotation = Vector3.Slerp(currentRotation, targetRotation, snappiness * Time.deltaTime);
         // Euler angles in degrees, applied locally so the kick sits on top of the parent's aim.
         transform.localRotation = Quaternion.Euler(currentRotation);
     }

@@ -159,7 +159,6 @@ namespace UnityEngine
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
-    // Keeps its Euler angles.
     public struct Quaternion
     {
         public Vector3 eulerAngles;
@@ -175,7 +174,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time, deltaTime, fixedDeltaTime = 0.02f;
+        public static float time, deltaTime;
         public static int frameCount;
     }
 
@@ -217,7 +216,7 @@ namespace UnityEngine
         public static void Quit() => quitting?.Invoke();
     }
 
-    public enum CursorLockMode { None, Locked }
+    public enum CursorLockMode { None }
 
     public static class Cursor
     {
