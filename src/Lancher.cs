@@ -32,6 +32,7 @@ public class Lancher : MonoBehaviourPunCallbacks
     [SerializeField] GameObject roomBrowserScreen;
     [SerializeField] List<RoomButton> allroomButtons = new List<RoomButton>();
     [SerializeField] RoomButton roombutton;
+    private Dictionary<string, RoomInfo> cachedRoomList = new Dictionary<string, RoomInfo>();
 
     [SerializeField] TMP_Text playerNameLabel;
     private List<TMP_Text> allplayerNames = new List<TMP_Text>();
@@ -280,6 +281,7 @@ public class Lancher : MonoBehaviourPunCallbacks
 
     public override void OnLeftRoom()
     {
+        cachedRoomList.Clear();
         CloseMenus();
         menubuttons.SetActive(true);
     }
@@ -298,7 +300,12 @@ public class Lancher : MonoBehaviourPunCallbacks
 
     public override void OnRoomListUpdate(List<RoomInfo> roomList)
     {
-        // All buttons are rebuilt from this call's list on every update.
+        // Updates hold only the rooms that changed; buttons are rebuilt from all rooms kept.
+        foreach (RoomInfo info in roomList)
+        {
+            cachedRoomList[info.Name] = info;
+        }
+        roomList = new List<RoomInfo>(cachedRoomList.Values);
         foreach (RoomButton rb in allroomButtons)
         {
             Destroy(rb.gameObject);

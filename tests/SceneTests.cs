@@ -125,6 +125,8 @@ public class SceneTests
         InLobby("other ann create open", "other bob create full 1", "other cid create gone 5", "other cid leave", "click Lobby OpenRoomBrowser", "click Lobby CloseRoomBrowser");
         Assert.True(Shown("Menu"));
         Do("click Lobby OpenRoomBrowser");
+        Lancher.instance.OnRoomListUpdate(new() { new RoomInfo { Name = "full", PlayerCount = 1, MaxPlayers = 1 } });
+        Step();
         Assert.Equal("open", Shows(Object.FindObjectsOfType<RoomButton>().Single().gameObject));
         Do("click open OpenRoom");
         Assert.Equal("JoiningRoom", Text("LoadingText"));
