@@ -381,9 +381,9 @@ public class Lancher : MonoBehaviourPunCallbacks
         // Must stay first, because StartGame treats index 0 as random.
         maps.Add("Random");
 
-        foreach (int resolution in allmaps)
+        foreach (int map in allmaps)
         {
-            maps.Add(resolution.ToString());
+            maps.Add(map.ToString());
         }
 
         SelectMapDropdown.ClearOptions();
