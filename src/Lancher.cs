@@ -224,7 +224,7 @@ public class Lancher : MonoBehaviourPunCallbacks
         allplayerNames.Add(newPlayerLabel);
     }
 
-    public override void OnPlayerLeftRoom(Player newPlayer)
+    public override void OnPlayerLeftRoom(Player otherPlayer)
 
     {
         ListPlayers();
