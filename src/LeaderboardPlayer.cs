@@ -9,10 +9,10 @@ public class LeaderboardPlayer : MonoBehaviour
     /// <summary>
     /// Fills one leaderboard row with a name and kill and death counts.
     /// </summary>
-    public void SetDeatils(string name, int kills, int deadth)
+    public void SetDeatils(string name, int kills, int deaths)
     {
         playerName.text = name;
         killText.text = kills.ToString();
-        deathText.text = deadth.ToString();
+        deathText.text = deaths.ToString();
     }
 }
