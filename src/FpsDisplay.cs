@@ -11,9 +11,8 @@ public class FpsDisplay : MonoBehaviour
     }
     public void Update()
     {
-        float fps = 0.0f;
         // Average since startup, not the current rate. For example, 600 frames in 10 s shows 60.
-        fps = Time.frameCount / Time.time;
+        float fps = Time.frameCount / Time.time;
         display_Text.text = fps.ToString("00") + " FPS";
     }
 }
